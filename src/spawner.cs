@@ -1,0 +1,6 @@
+using UnityEngine;
+
+// The obstacle spawner; startGame only enables it.
+public class spawner : MonoBehaviour
+{
+}
