@@ -374,11 +374,19 @@ public class gameManager : MonoBehaviour
 
         bgSpeakers[1].volume = 0.08f;
         bgSpeakers[2].volume = 0;
-        // The interstitial and state changes happen first; the game over panel appears one second
-        // later.
+        // The interstitial and state changes happen first; one second later the revive offer appears
+        // once a run when canRevive allows it, else the game over panel.
         yield return new WaitForSeconds(1f);
         gamePanel.SetActive(false);
-        showGameOverScreen();
+        if (!revived && canRevive())
+        {
+            revived = true;
+            revivePanel.SetActive(true);
+        }
+        else
+        {
+            showGameOverScreen();
+        }
     }
     void showGameOverScreen()
     {
