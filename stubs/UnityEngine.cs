@@ -11,14 +11,8 @@ namespace UnityEngine
     {
         public string name;
 
-        public static void Destroy(Object obj)
-        {
-            if (obj is GameObject g)
-            {
-                Engine.objects.Remove(g);
-                g.transform.SetParent(null);
-            }
-        }
+        // Only a render texture is destroyed, and it holds nothing here.
+        public static void Destroy(Object obj) { }
 
         // Copies the original's object with its components and children, placed at position.
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
@@ -228,7 +222,6 @@ namespace UnityEngine
     public class Material : Object
     {
         Dictionary<string, float> values = new Dictionary<string, float>();
-        public float GetFloat(string name) => values.GetValueOrDefault(name);
         public void SetFloat(string name, float value) => values[name] = value;
     }
 
