@@ -6,16 +6,17 @@ public static class ES2
 {
     static Dictionary<string, object> saved = new Dictionary<string, object>();
 
-    static string file(string key) => key.Split('?')[0];
+    // The saved keys that a key names: itself, or every tag of a file.
+    static IEnumerable<string> named(string key) => saved.Keys.Where(k => k == key || k.Split('?')[0] == key);
 
-    public static bool Exists(string key) => saved.ContainsKey(key) || saved.Keys.Any(k => file(k) == key);
+    public static bool Exists(string key) => named(key).Any();
     public static T Load<T>(string key) => (T)saved[key];
     public static List<T> LoadList<T>(string key) => new List<T>((List<T>)saved[key]);
     public static void Save<T>(T value, string key) => saved[key] = value;
 
     public static void Delete(string key)
     {
-        foreach (string k in saved.Keys.Where(k => k == key || file(k) == key).ToList())
+        foreach (string k in named(key).ToList())
         {
             saved.Remove(k);
         }
