@@ -547,8 +547,6 @@ public class gameManager : MonoBehaviour
         {
             shopIndicator.SetActive(false);
         }
-        challengeManagerScript.saveProgress(2, amount);
-        challengeManagerScript.saveProgress(7, amount);
         int y = 0;
         for (int i = 0; i < coinUIFxSpawnLoc.Length; i++)
         {
@@ -561,7 +559,7 @@ public class gameManager : MonoBehaviour
         Transform coinUiFx = PoolBoss.SpawnInPool(coinUIFx, coinUIFxSpawnLoc[y].position, Quaternion.identity);
         coinUiFx.SetParent(coinUIFxSpawnLoc[y]);
         coinUiFx.localScale = new Vector3(1, 1, 1);
-        coinUiFx.GetChild(0).GetComponent<TextMeshProUGUI>().text = "+ " + amount;
+        coinUiFx.GetChild(0).GetComponent<TextMeshProUGUI>().text = "- " + amount;
 
         while (x > coin)
         {
@@ -761,6 +759,10 @@ public class gameManager : MonoBehaviour
 
     public void RequestInterstitial()
     {
+        if (interstitial != null)
+        {
+            interstitial.Destroy();
+        }
         interstitial = new InterstitialAd("YOUR_INTERSTITIAL_AD_UNIT_ID");
         // Add Event Handlers
         interstitial.OnAdFailedToLoad += HandleOnAdFailedToLoad;
@@ -772,12 +774,12 @@ public class gameManager : MonoBehaviour
     }
 
     /// <summary>
-    /// A failed load or a closed ad both trigger a fresh request, so a loaded interstitial is
-    /// normally ready for the next game over.
+    /// A closed ad triggers a fresh request at once and a failed load one after half a minute, so a
+    /// loaded interstitial is normally ready for the next game over.
     /// </summary>
     public void HandleOnAdFailedToLoad(object sender, AdFailedToLoadEventArgs args)
     {
-        RequestInterstitial();
+        Invoke("RequestInterstitial", 30);
     }
     public void HandleOnAdClosed(object sender, System.EventArgs args)
     {

@@ -30,6 +30,13 @@ namespace GoogleMobileAds.Api
         public void LoadAd(AdRequest request) => loaded = true;
         public bool IsLoaded() => loaded;
 
+        public void Destroy()
+        {
+            loaded = false;
+            OnAdFailedToLoad = null;
+            OnAdClosed = null;
+        }
+
         public virtual void Show()
         {
             loaded = false;

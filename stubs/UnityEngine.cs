@@ -74,6 +74,8 @@ namespace UnityEngine
             r.Step();
         }
 
+        public void Invoke(string methodName, float time) => InvokeRepeating(methodName, time, float.PositiveInfinity);
+
         public void InvokeRepeating(string methodName, float time, float repeatRate)
         {
             Engine.repeats.Add(new Repeat { target = this, method = methodName, next = Engine.time + time, rate = repeatRate });

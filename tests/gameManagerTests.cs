@@ -159,6 +159,8 @@ public class gameManagerTests
         Assert.True(gm.shopIndicator.activeSelf);
         run("subCoin 130");
         Assert.Equal(150, ES2.Load<int>("coin"));
+        Assert.Equal("- 130", text(gm.coinUIFxSpawnLoc[1].GetChild(1).GetChild(0)));
+        Assert.Equal(new[] { 30, 30 }, new[] { ES2.Load<int>("challenge?tag=2"), ES2.Load<int>("challenge?tag=7") });
         Assert.False(gm.shopIndicator.activeSelf);
     }
 
@@ -274,5 +276,8 @@ public class gameManagerTests
         run("ShowInterstitial");
         Assert.False(shown.IsLoaded());
         Assert.True(gm.interstitial.IsLoaded());
+        InterstitialAd next = gm.interstitial;
+        shown.Show();
+        Assert.Same(next, gm.interstitial);
     }
 }
