@@ -22,6 +22,10 @@ public class advert : MonoBehaviour
 
     public void RequestRewardedAd()
     {
+        if (rewardedAd != null)
+        {
+            rewardedAd.Destroy();
+        }
         rewardedAd = new RewardedAd("YOUR_REWARDED_AD_UNIT_ID");
         rewardedAd.OnUserEarnedReward += HandleUserEarnedReward;
         // A closed ad triggers a fresh request, as for the interstitial.

@@ -224,9 +224,13 @@ public class gameManagerTests
     public void RewardedAdForCoinsGiftsTheRewardAndHidesTheGift()
     {
         gameManager gm = load();
+        RewardedAd shown = advert.instance.rewardedAd;
         run("showRewardedAdForCoins");
         Assert.Equal(advert.instance.coinReward, ES2.Load<int>("coin"));
         Assert.False(gm.gameoverGift.activeSelf);
+        RewardedAd next = advert.instance.rewardedAd;
+        shown.Show();
+        Assert.Same(next, advert.instance.rewardedAd);
     }
 
     [Fact]
