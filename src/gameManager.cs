@@ -400,14 +400,9 @@ public class gameManager : MonoBehaviour
 
     bool canRevive()
     {
-        bool result = false;
         // Revive is offered when the run reaches at least 20% of the best score. For example,
         // score 30 against best 120 gives 25%, so revive is allowed.
-        if ((((float)score / (float)highScore) * 100) >= 20)
-        {
-            result = true;
-        }
-        return result;
+        return (float)score / highScore * 100 >= 20;
 
     }
     public void restartGame()
