@@ -612,11 +612,11 @@ public class gameManager : MonoBehaviour
     {
         // Countdown 3, 2, 1 at half-second real-time steps, so play restarts 1.5 s after returning
         // to the app.
-        resumeLabel.text = 3 + string.Empty;
+        resumeLabel.text = "3";
         yield return new WaitForSecondsRealtime(0.5f);
-        resumeLabel.text = 2 + string.Empty;
+        resumeLabel.text = "2";
         yield return new WaitForSecondsRealtime(0.5f);
-        resumeLabel.text = 1 + string.Empty;
+        resumeLabel.text = "1";
         yield return new WaitForSecondsRealtime(0.5f);
         Time.timeScale = 1;
         resumePanel.SetActive(false);
