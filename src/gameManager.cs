@@ -414,7 +414,7 @@ public class gameManager : MonoBehaviour
     {
         if (gameStarted)
         {
-            int x = score;
+            int shownScore = score;
             score = score + amount;
       
             challengeManagerScript.saveProgress(3, amount);
@@ -446,11 +446,11 @@ public class gameManager : MonoBehaviour
             // The big in-game label counts up one step per frame-limited wait while the other
             // score labels jump straight to the final value. Overlapping calls each count from
             // their own start value.
-            while (x < score)
+            while (shownScore < score)
             {
                 yield return new WaitForSeconds(0.0001f);
-                x++;
-                gameScoreLabel.text = x + string.Empty;
+                shownScore++;
+                gameScoreLabel.text = shownScore + string.Empty;
             }
         }
 
@@ -465,15 +465,15 @@ public class gameManager : MonoBehaviour
         StartCoroutine(addScore(feverMultiplier * 4));
         iOSHapticController.instance.TriggerImpactLight();
         feverLabel.DOFade(1, 0.25f);
-        TextMeshProUGUI temp = feverLabel.transform.GetChild(0).GetComponent<TextMeshProUGUI>();
-        temp.text = "X" + feverMultiplier;
+        TextMeshProUGUI multiplierLabel = feverLabel.transform.GetChild(0).GetComponent<TextMeshProUGUI>();
+        multiplierLabel.text = "X" + feverMultiplier;
         // The sequence is kept in a field so resetFeverMultiplier can kill it before fading the
         // label out.
         seq = DOTween.Sequence();
-        seq.Append(temp.DOColor(Color.magenta, 0.25f));
-        seq.Join(temp.transform.DOPunchScale(new Vector3(1.3f, 1.3f, 1.3f), 0.25f, 10));
-        seq.Append(temp.DOColor(Color.white, 0.25f));
-        seq.Join(temp.transform.DOScale(new Vector3(1f, 1f, 1f), 0.25f));
+        seq.Append(multiplierLabel.DOColor(Color.magenta, 0.25f));
+        seq.Join(multiplierLabel.transform.DOPunchScale(new Vector3(1.3f, 1.3f, 1.3f), 0.25f, 10));
+        seq.Append(multiplierLabel.DOColor(Color.white, 0.25f));
+        seq.Join(multiplierLabel.transform.DOScale(new Vector3(1f, 1f, 1f), 0.25f));
 
     }
 
@@ -493,7 +493,7 @@ public class gameManager : MonoBehaviour
 
     public IEnumerator addCoin(int amount)
     {
-        int x = coin;
+        int shownCoins = coin;
         coin = coin + amount;
       
         // The new total is saved before the label animation, so quitting mid-count keeps the right
@@ -501,14 +501,14 @@ public class gameManager : MonoBehaviour
         ES2.Save(coin, "coin");
         challengeManagerScript.saveProgress(2, amount);
         challengeManagerScript.saveProgress(7, amount);
-        int y = 0;
+        int activeLoc = 0;
         // The last active spawn location wins, so the popup follows whichever coin display is
         // currently on screen.
         for (int i = 0; i < coinUIFxSpawnLoc.Length; i++)
         {
             if (coinUIFxSpawnLoc[i].gameObject.activeInHierarchy)
             {
-                y = i;
+                activeLoc = i;
             }
         }
 
@@ -516,17 +516,17 @@ public class gameManager : MonoBehaviour
 
         yield return new WaitForSeconds(0.25f);
 
-        Transform coinUiFx = PoolBoss.SpawnInPool(coinUIFx, coinUIFxSpawnLoc[y].position, Quaternion.identity);
-        coinUiFx.SetParent(coinUIFxSpawnLoc[y]);
-        coinUiFx.localScale = new Vector3(1, 1, 1);
-        coinUiFx.GetChild(0).GetComponent<TextMeshProUGUI>().text = "+ " + amount;
-        while (x < coin)
+        Transform coinLabelFx = PoolBoss.SpawnInPool(coinUIFx, coinUIFxSpawnLoc[activeLoc].position, Quaternion.identity);
+        coinLabelFx.SetParent(coinUIFxSpawnLoc[activeLoc]);
+        coinLabelFx.localScale = new Vector3(1, 1, 1);
+        coinLabelFx.GetChild(0).GetComponent<TextMeshProUGUI>().text = "+ " + amount;
+        while (shownCoins < coin)
         {
             yield return new WaitForSeconds(0.01f);
-            x++;
+            shownCoins++;
             foreach (TextMeshProUGUI item in coinLabel)
             {
-                item.text = x + string.Empty;
+                item.text = shownCoins + string.Empty;
             }
 
         }
@@ -534,7 +534,7 @@ public class gameManager : MonoBehaviour
 
     public IEnumerator subCoin(int amount)
     {
-        int x = coin;
+        int shownCoins = coin;
         // The total is saved immediately; only the label counts down toward it.
         coin = coin - amount;
         ES2.Save(coin, "coin");
@@ -542,27 +542,27 @@ public class gameManager : MonoBehaviour
         {
             shopIndicator.SetActive(false);
         }
-        int y = 0;
+        int activeLoc = 0;
         for (int i = 0; i < coinUIFxSpawnLoc.Length; i++)
         {
             if (coinUIFxSpawnLoc[i].gameObject.activeInHierarchy)
             {
-                y = i;
+                activeLoc = i;
             }
         }
 
-        Transform coinUiFx = PoolBoss.SpawnInPool(coinUIFx, coinUIFxSpawnLoc[y].position, Quaternion.identity);
-        coinUiFx.SetParent(coinUIFxSpawnLoc[y]);
-        coinUiFx.localScale = new Vector3(1, 1, 1);
-        coinUiFx.GetChild(0).GetComponent<TextMeshProUGUI>().text = "- " + amount;
+        Transform coinLabelFx = PoolBoss.SpawnInPool(coinUIFx, coinUIFxSpawnLoc[activeLoc].position, Quaternion.identity);
+        coinLabelFx.SetParent(coinUIFxSpawnLoc[activeLoc]);
+        coinLabelFx.localScale = new Vector3(1, 1, 1);
+        coinLabelFx.GetChild(0).GetComponent<TextMeshProUGUI>().text = "- " + amount;
 
-        while (x > coin)
+        while (shownCoins > coin)
         {
             yield return new WaitForSeconds(0.01f);
-            x--;
+            shownCoins--;
             foreach (TextMeshProUGUI item in coinLabel)
             {
-                item.text = x + string.Empty;
+                item.text = shownCoins + string.Empty;
             }
 
         }
@@ -571,19 +571,17 @@ public class gameManager : MonoBehaviour
     public IEnumerator makeInvincible(float delay)
     {
         playerMovementScript.invincible = true;
-        Sequence ballSeq;
-        Material playerMat;
-        ballSeq = DOTween.Sequence();
-        playerMat = activePlayerSkin.GetComponent<MeshRenderer>().material;
+        Sequence flashSeq = DOTween.Sequence();
+        Material playerMat = activePlayerSkin.GetComponent<MeshRenderer>().material;
 
-        ballSeq.Append(playerMat.DOFloat(0.8f, "_Alpha", 0.15f));
-        ballSeq.Join(playerMat.DOFloat(0.25f, "_MainTexPower", 0.15f));
+        flashSeq.Append(playerMat.DOFloat(0.8f, "_Alpha", 0.15f));
+        flashSeq.Join(playerMat.DOFloat(0.25f, "_MainTexPower", 0.15f));
         // Loop count -1 repeats the flashing with no end until it is killed when the delay ends,
         // after which both shader values ease back to normal.
-        ballSeq.SetLoops(-1, LoopType.Yoyo);
+        flashSeq.SetLoops(-1, LoopType.Yoyo);
         yield return new WaitForSeconds(delay);
         playerMovementScript.invincible = false;
-        ballSeq.Kill();
+        flashSeq.Kill();
         playerMat.DOFloat(0, "_Alpha", 0.25f);
         playerMat.DOFloat(1, "_MainTexPower", 0.25f);
 
@@ -636,14 +634,14 @@ public class gameManager : MonoBehaviour
         mysteryBox.transform.GetChild(0).GetComponent<Button>().interactable = false;
         // The panel and box buttons stay disabled until the animation completes, so the box cannot
         // be opened twice for one payment.
-        Sequence seq = DOTween.Sequence();
-        seq.Append(mysteryBox.transform.DOLocalMove(Vector3.zero, 0.25f));
-        seq.Join(mysteryBox.transform.DOScale(2f, 0.25f));
-        seq.Append(mysteryBox.transform.DOPunchScale(new Vector3(0.2f, 0.2f, 0.2f), 0.5f, 10));
-        seq.Join(mysteryBox.transform.DOPunchRotation(new Vector3(0, 0, 5), 0.5f, 10));
-        seq.Append(mysteryBox.transform.DOScale(0, 0.25f));
-        seq.SetEase(Ease.Linear);
-        seq.OnComplete(() =>
+        Sequence boxSeq = DOTween.Sequence();
+        boxSeq.Append(mysteryBox.transform.DOLocalMove(Vector3.zero, 0.25f));
+        boxSeq.Join(mysteryBox.transform.DOScale(2f, 0.25f));
+        boxSeq.Append(mysteryBox.transform.DOPunchScale(new Vector3(0.2f, 0.2f, 0.2f), 0.5f, 10));
+        boxSeq.Join(mysteryBox.transform.DOPunchRotation(new Vector3(0, 0, 5), 0.5f, 10));
+        boxSeq.Append(mysteryBox.transform.DOScale(0, 0.25f));
+        boxSeq.SetEase(Ease.Linear);
+        boxSeq.OnComplete(() =>
         {
             iOSHapticController.instance.TriggerImpactLight();
             Transform playerBody = player.transform.GetChild(0);
@@ -663,19 +661,19 @@ public class gameManager : MonoBehaviour
                 }
             }
 
-            int x = buyableLockedCars[Random.Range(0, buyableLockedCars.Count)];
-            carsBought.Add(x);
+            int wonCar = buyableLockedCars[Random.Range(0, buyableLockedCars.Count)];
+            carsBought.Add(wonCar);
             // The new car is saved as owned and as equipped, so the next scene load starts with
             // it.
             ES2.Save(carsBought, "purchase?tag=cars");
 
             mysteryCarBody.SetActive(true);
-            Transform mysteryBody = mysteryCarBody.transform.GetChild(x);
+            Transform mysteryBody = mysteryCarBody.transform.GetChild(wonCar);
             mysteryBody.gameObject.SetActive(true);
             mysteryBody.DOPunchScale(new Vector3(0.5f, 0.5f, 0.5f), 0.5f, 8);
-            playerBody.GetChild(x).gameObject.SetActive(true);
-            activePlayerSkin = playerBody.GetChild(x);
-            ES2.Save(x, "equippedCar");
+            playerBody.GetChild(wonCar).gameObject.SetActive(true);
+            activePlayerSkin = playerBody.GetChild(wonCar);
+            ES2.Save(wonCar, "equippedCar");
             player.transform.GetChild(1).gameObject.SetActive(true);
             mysteryBoxPanel.GetComponent<Button>().interactable = true;
             mysteryBox.transform.GetChild(0).GetComponent<Button>().interactable = true;
