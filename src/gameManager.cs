@@ -715,7 +715,7 @@ public class gameManager : MonoBehaviour
         Sprite mysprite = Sprite.Create(_screenShot, new Rect(0, 0, 1024, 1024), new Vector2(0, 0));
         shareBtnImage.sprite = mysprite;
         shareCanvas.SetActive(false);
-        _cam.localPosition = new Vector3(0, 0, 0);
+        _cam.localPosition = Vector3.zero;
     }
 
     public void share()
